@@ -26,7 +26,10 @@ public static class SceneBuilder
         Get<TextMeshProUGUI>(hud, "checkPoint").gameObject.SetActive(false);
         Get<Image>(hud, "lvlProgress").fillAmount = 0;
         Get<TextMeshProUGUI>(hud, "scoreAdd").gameObject.SetActive(false);
-        AddScreen<ScreenLose>(gui).newRecord.SetActive(false);
+        var lose = AddScreen<ScreenLose>(gui);
+        lose.newRecord.SetActive(false);
+        // Smaller than its full size, so that it pulses once switched on.
+        lose.newRecord.transform.localScale = Vector3.one * 0.8f;
         AddScreen<ScreenSettingsPopup>(gui);
 
         var level = new GameObject("LevelController").AddComponent<LevelController>();
@@ -60,6 +63,7 @@ public static class SceneBuilder
         Set(walk, "stepClip", new AudioClip { name = "step" });
         Set(walk, "rightFootFX", AddChild("rightFootFX", walk.rightFoot.transform));
         Set(walk, "leftFootFX", AddChild("leftFootFX", walk.leftFoot.transform));
+        walk.EffectFXOff();
         Set(walk, "footWidth", 0.2f);
         walk.smokeFX = AddChild("smokeFX", body.transform);
         walk.mat = body.AddComponent<Renderer>();
