@@ -65,6 +65,7 @@ public class GameTests
 
         Player.Do("click startButton");
         Assert.Equal(0f, Part<Button>(title, "settingsButton").transform.localScale.x);
+        Assert.Equal(0f, Part<Button>(title, "noAdsButton").transform.localScale.x);
     }
 
     [Fact]
@@ -193,6 +194,7 @@ public class GameTests
         Assert.NotEqual(scale, loseRecord.transform.localScale.x);
 
         Step(1);
+        Player.Do("wait 0.3");
         Assert.Equal(3, Prefs.Record);
         Assert.Equal(0f, Hud("newRecord").color.a);
     }
@@ -229,17 +231,18 @@ public class GameTests
     {
         Play();
         Level.isGodMode = true;
-        Player.Do("press");
-        Player.Do("wait 2");
-        float z = Walker.rightFoot.position.z;
-        Player.Do("wait 0.5");
-        Assert.Equal(z, Walker.rightFoot.position.z);
-
-        Player.Do("release");
         Walker.isLosePlatform = true;
         Step(1);
+        Walker.isLosePlatform = false;
+        Player.Do("press");
+        Player.Do("wait 2");
+        float z = Walker.leftFoot.position.z;
+        Player.Do("wait 0.5");
+
+        Assert.Equal(z, Walker.leftFoot.position.z);
+        Assert.True(Walker.rightFoot.position.z > 1f);
         Assert.False(Level.isFinish);
-        Assert.False(FX("rightFootFX").activeSelf);
+        Assert.False(FX("leftFootFX").activeSelf);
     }
 
     [Fact]
