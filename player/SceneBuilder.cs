@@ -15,9 +15,7 @@ public static class SceneBuilder
     {
         var gui = new GameObject("GUIController", typeof(RectTransform)).AddComponent<GUIController>();
         var title = AddScreen<ScreenGameStart>(gui);
-        var bestScorePanel = new GameObject("bestScorePanel", typeof(RectTransform));
-        bestScorePanel.transform.parent = title.transform;
-        Get<TextMeshProUGUI>(title, "txtBestScore").transform.parent = bestScorePanel.transform;
+        Get<TextMeshProUGUI>(title, "txtBestScore").transform.parent = AddChild("bestScorePanel", title.transform).transform;
         var hud = AddScreen<ScreenGameplay>(gui);
         Get<Image>(hud, "fadeImage").gameObject.SetActive(false);
         Get<TextMeshProUGUI>(hud, "newRecord").text = "NEW RECORD";
