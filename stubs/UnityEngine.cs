@@ -163,7 +163,7 @@ namespace UnityEngine
         public void MovePosition(Vector3 value) => position = value;
     }
 
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
 
     public class Collider : Component
     {
@@ -175,10 +175,7 @@ namespace UnityEngine
         public float limit;
     }
 
-    public struct SoftJointLimitSpring
-    {
-        public float spring;
-    }
+    public struct SoftJointLimitSpring { }
 
     public class CharacterJoint : Component
     {
@@ -270,10 +267,7 @@ namespace UnityEngine
         }
     }
 
-    public struct LayerMask
-    {
-        public int value;
-    }
+    public struct LayerMask { }
 
     public static class Mathf
     {
