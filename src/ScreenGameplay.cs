@@ -186,8 +186,10 @@ public class ScreenGameplay : GUIScreen
             }
         }
 
-        // Stops earlier tweens on the label so overlapping scores do not fight over it.
+        // Stops earlier tweens on the label so overlapping scores do not fight over it, and puts it
+        // back where it starts.
         LeanTween.cancel(scoreAdd.gameObject);
+        scoreAdd.transform.localPosition = startAddScore;
         LeanTween
             .moveY(scoreAdd.gameObject.GetComponent<RectTransform>(), scoreAdd.transform.localPosition.y + 170, 0.7f)
             .setEaseInSine()

@@ -485,7 +485,7 @@ public class WalkController : MonoBehaviour
 
         // Flags feet standing on MoveOnLine platforms and re-captures their offsets against the
         // new platforms. Flags are cleared below once the current platform no longer moves.
-        if (!isRightMove || !isLeftMove)
+        if (!isRightMove || !isLeftMove || isMove)
         {
             if (GetPlatformLeft().GetComponent<MoveOnLine>())
             {

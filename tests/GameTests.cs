@@ -282,6 +282,14 @@ public class GameTests
 
         Player.Do("wait 3.5");
         Assert.Equal(z, platform.position.z, 2);
+
+        // With both feet on moving platforms, a foot lands on the next moving one and stays there.
+        Level.GetNextPlatform(true).AddComponent<MoveOnLine>();
+        Step(1);
+        Level.GetNextPlatform(false).AddComponent<MoveOnLine>();
+        Step(1);
+        Assert.Equal(7, Level.currentPlatformRight);
+        Assert.False(Walker.isLose);
     }
 
     [Fact]
