@@ -59,12 +59,12 @@ public class WalkController : MonoBehaviour
     /// Foot z minus its current platform's min z. Adding it back to the platform's latest bound
     /// keeps the foot moving with the platform.
     /// </summary>
-    float oldPosRight1;
-    float oldPosLeft1;
+    float rightFootOffset;
+    float leftFootOffset;
     float oldPosZ;
     float newPosZ;
     int stepCount = 0;
-    public bool isKostyl = false;
+    public bool isLanded = false;
 
     bool isRightMove, isLeftMove;
 
@@ -91,7 +91,7 @@ public class WalkController : MonoBehaviour
         leftFoot.MovePosition(leftFoot.position);
         rightFoot.MovePosition(rightFoot.position);
 
-        isKostyl = false;
+        isLanded = false;
 
         // Leg parents are cached so SetupFootParent can reattach the feet later.
         leftLeg = leftFoot.transform.parent;
@@ -132,11 +132,11 @@ public class WalkController : MonoBehaviour
 
         if (!leftFootStep)
         {
-            oldPosRight1 = rightFoot.position.z - GetPlatform().bounds.min.z;
+            rightFootOffset = rightFoot.position.z - GetPlatformRight().bounds.min.z;
         }
         else
         {
-            oldPosLeft1 = leftFoot.position.z - GetPlatformLeft().bounds.min.z;
+            leftFootOffset = leftFoot.position.z - GetPlatformLeft().bounds.min.z;
         }
     }
 
@@ -148,7 +148,7 @@ public class WalkController : MonoBehaviour
     {
         if (leftFootStep)
         {
-            Vector3 newPos = new Vector3(rightFoot.position.x, startPos, oldPosRight1 + GetPlatform().bounds.min.z);
+            Vector3 newPos = new Vector3(rightFoot.position.x, startPos, rightFootOffset + GetPlatformRight().bounds.min.z);
 
             rightFoot.MovePosition(newPos);
         }
@@ -156,7 +156,7 @@ public class WalkController : MonoBehaviour
         {
             if (curStepState == StepState.None)
             {
-                Vector3 newPos = new Vector3(rightFoot.position.x, startPos, oldPosRight1 + GetPlatform().bounds.min.z);
+                Vector3 newPos = new Vector3(rightFoot.position.x, startPos, rightFootOffset + GetPlatformRight().bounds.min.z);
 
                 rightFoot.MovePosition(newPos);
             }
@@ -166,7 +166,7 @@ public class WalkController : MonoBehaviour
     {
         if (!leftFootStep)
         {
-            Vector3 newPos = new Vector3(leftFoot.position.x, startPos, oldPosLeft1 + GetPlatformLeft().bounds.min.z);
+            Vector3 newPos = new Vector3(leftFoot.position.x, startPos, leftFootOffset + GetPlatformLeft().bounds.min.z);
 
             leftFoot.MovePosition(newPos);
         }
@@ -174,7 +174,7 @@ public class WalkController : MonoBehaviour
         {
             if (curStepState == StepState.None)
             {
-                Vector3 newPos = new Vector3(leftFoot.position.x, startPos, oldPosLeft1 + GetPlatformLeft().bounds.min.z);
+                Vector3 newPos = new Vector3(leftFoot.position.x, startPos, leftFootOffset + GetPlatformLeft().bounds.min.z);
 
                 leftFoot.MovePosition(newPos);
             }
@@ -394,12 +394,12 @@ public class WalkController : MonoBehaviour
     }
 
 
-    private Renderer GetPlatform()
+    private Renderer GetPlatformRight()
     {
         return LevelController.Instance.GetCurrentPlatform(true).GetComponent<Renderer>();
     }
 
-    private Renderer GetNextPlatform()
+    private Renderer GetNextPlatformRight()
     {
         return LevelController.Instance.GetNextPlatform(true).GetComponent<Renderer>();
     }
@@ -418,9 +418,9 @@ public class WalkController : MonoBehaviour
     {
         yield return null;
 
-        // In this class isKostyl is only set true here. Until the first landing, CheckFootPlatform
+        // In this class isLanded is only set true here. Until the first landing, CheckFootPlatform
         // awards no score.
-        isKostyl = true;
+        isLanded = true;
         CheckFootPlatform();
 
         float curLeftFootPos = leftFoot.position.z;
@@ -440,9 +440,9 @@ public class WalkController : MonoBehaviour
                 }
             }
 
-            if (curRightFootPos < GetNextPlatform().bounds.min.z)
+            if (curRightFootPos < GetNextPlatformRight().bounds.min.z)
             {
-                if (curRightFootPos + footWidth > GetPlatform().bounds.max.z)
+                if (curRightFootPos + footWidth > GetPlatformRight().bounds.max.z)
                 {
                     isLose = true;
                     rightFootFX.SetActive(true);
@@ -471,14 +471,14 @@ public class WalkController : MonoBehaviour
             i++;
         }
         i = 0;
-        while (curRightFootPos > GetNextPlatform().bounds.min.z && i < 999)
+        while (curRightFootPos > GetNextPlatformRight().bounds.min.z && i < 999)
         {
             LevelController.Instance.SetNextPlatform(true);
             isMove = true;
             i++;
         }
 
-        if (isKostyl && isMove)
+        if (isLanded && isMove)
             LevelController.Instance.UpScore();
 
 
@@ -492,7 +492,7 @@ public class WalkController : MonoBehaviour
                 curPlatform = PlatformState.MOVING;
                 isLeftMove = true;
             }
-            if (GetPlatform().GetComponent<MoveOnLine>())
+            if (GetPlatformRight().GetComponent<MoveOnLine>())
             {
                 curPlatform = PlatformState.MOVING;
                 isRightMove = true;
@@ -524,8 +524,8 @@ public class WalkController : MonoBehaviour
     private void SetupFootPos()
     {
 
-        oldPosRight1 = rightFoot.position.z - GetPlatform().bounds.min.z;
-        oldPosLeft1 = leftFoot.position.z - GetPlatformLeft().bounds.min.z;
+        rightFootOffset = rightFoot.position.z - GetPlatformRight().bounds.min.z;
+        leftFootOffset = leftFoot.position.z - GetPlatformLeft().bounds.min.z;
     }
 
     private void SetupFootParent()
