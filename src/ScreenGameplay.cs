@@ -73,7 +73,7 @@ public class ScreenGameplay : GUIScreen
         // / 12 = 0.5. countPlatforms must exceed 2.
         float curPlatform = Mathf.Max(LevelController.Instance.currentPlatformLeft, LevelController.Instance.currentPlatformRight);
 
-        LeanTween.value(gameObject, SetFloat, lvlProgress.fillAmount, curPlatform / (LevelController.Instance.countPlatforms - 2), 0.4f).setEaseLinear();
+        LeanTween.value(gameObject, SetLevelProgress, lvlProgress.fillAmount, curPlatform / (LevelController.Instance.countPlatforms - 2), 0.4f).setEaseLinear();
     }
 
     /// <summary>
@@ -83,13 +83,13 @@ public class ScreenGameplay : GUIScreen
     public float CalculateProgress()
     {
         float startDistance = Mathf.Abs(LevelController.Instance.finishPos.z - LevelController.Instance.startPos.z);
-        float fntDistance = (LevelController.Instance.finishPos.z - LevelController.Instance.CurrentPlayer.smokeFX.transform.position.z);
-        if (fntDistance < 0)
+        float finishDistance = (LevelController.Instance.finishPos.z - LevelController.Instance.CurrentPlayer.smokeFX.transform.position.z);
+        if (finishDistance < 0)
         {
             return 1;
         }
 
-        return (startDistance - fntDistance) / startDistance;
+        return (startDistance - finishDistance) / startDistance;
     }
 
     /// <summary>
@@ -145,7 +145,7 @@ public class ScreenGameplay : GUIScreen
         checkPoint.transform.localScale = Vector3.zero;
     }
 
-    private void SetFloat(float t)
+    private void SetLevelProgress(float t)
     {
         lvlProgress.fillAmount = t;
     }
@@ -170,12 +170,12 @@ public class ScreenGameplay : GUIScreen
             scoreAdd.color = Color.green;
             LeanTween.scale(scoreTxt.gameObject, Vector3.one * 1.3f, 0.5f);
 
-            LeanTween.value(gameObject, SetRedScore, 0f, 1f, 0.5f).setOnComplete(CompleteRed);
+            LeanTween.value(gameObject, SetGreenScore, 0f, 1f, 0.5f).setOnComplete(CompleteGreen);
 
             if(isFirstNew)
             {
                 Singleton<GUIController>.Instance.FoundScreen<ScreenLose>().newRecord.SetActive(true);
-                LeanTween.scale(Singleton<GUIController>.Instance.FoundScreen<ScreenLose>().newRecord, Vector3.one * 1f, 0.55f).setLoopPingPong();
+                LeanTween.scale(Singleton<GUIController>.Instance.FoundScreen<ScreenLose>().newRecord, Vector3.one, 0.55f).setLoopPingPong();
 
                 newRecord.transform.localScale = Vector3.zero;
                 newRecord.gameObject.SetActive(true);
@@ -204,7 +204,7 @@ public class ScreenGameplay : GUIScreen
         newRecord.color = new Color(newRecord.color.r, newRecord.color.g, newRecord.color.b, t);
     }
 
-    private void SetRedScore(float t)
+    private void SetGreenScore(float t)
     {
         // Lerps from the current colour each frame, so the colour approaches green faster than t
         // and reaches it at t = 1.
@@ -216,7 +216,7 @@ public class ScreenGameplay : GUIScreen
         scoreTxt.color = Color.Lerp(scoreTxt.color, Color.white, t);
     }
 
-    private void CompleteRed()
+    private void CompleteGreen()
     {
         LeanTween.scale(scoreTxt.gameObject, Vector3.one, 0.5f);
         LeanTween.value(gameObject, SetWhiteScore, 0f, 1f, 0.5f);

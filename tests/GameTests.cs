@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs, played through the player: its scene, its commands and the stand-in's player loop.
+/// The game, played through the player: its scene, its commands and the stand-in's player loop.
 /// </summary>
 public class GameTests
 {
